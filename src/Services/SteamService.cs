@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.Xml;
+using DD2SaveManager.Models;
+using Microsoft.Win32;
+
+namespace DD2SaveManager.Services;
+
+/// <summary>
+/// Finds the Steam install and maps account folder ids to profile names.
+/// </summary>
+public static class SteamService
+{
+    public static string? GetSteamInstallationPath()
+    {
+        try
+        {
+            // Any registry failure yields null so the caller can ask for the folder instead.
+            var path = (string?)Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Valve\\Steam", "SteamPath", null);
+            return path;
+        }
+        catch
+        {
+            // ignored
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// Keeps only folder names that parse as numbers; others are dropped via the -1 marker.
+    /// </summary>
+    public static List<long> GetSteamIds(string userDataFolder)
+    {
+        var steamIdFolders = Directory.GetDirectories(userDataFolder);
+        if (steamIdFolders.Length == 0)
+            return [];
+        
+        var steamIds = steamIdFolders.Select(x => long.TryParse(Path.GetFileName(x), out var id) ? id : -1).Where(x => x > -1).ToList();
+        return steamIds;
+    }
+
+    /// <summary>
+    /// Returns one entry per id in order; offline or failed lookups still get an entry with a
+    /// placeholder name.
+    /// </summary>
+    public static async Task<List<SteamUser>> GetSteamNames(List<long> ids)
+    {
+        var steamUserMappings = new List<SteamUser>();
+        if (ServiceLocator.OfflineMode)
+        {
+            foreach (var id in ids)
+            {
+                steamUserMappings.Add(new SteamUser
+                {
+                    SteamId = id,
+                    UserName = "Offline Profile",
+                    Avatar = null
+                });
+            }
+
+            return steamUserMappings;
+        }
+
+        // The 10 second timeout applies per request, so a slow profile cannot stall setup
+        // indefinitely.
+        using var webClient = new HttpClient();
+        webClient.Timeout = TimeSpan.FromSeconds(10);
+        var xmlDocument = new XmlDocument();
+        foreach (var id in ids)
+        {
+            try
+            {
+                // Adds the fixed offset that turns a userdata account id into the 64-bit profile
+                // id used by the community URL.
+                var converted = 76561197960265728 + id;
+                var result = await webClient.GetStringAsync($"https://steamcommunity.com/profiles/{converted}?xml=1");
+                xmlDocument.LoadXml(result);
+                var username = xmlDocument.SelectNodes("profile/steamID")!.Item(0)?.InnerText;
+                var avatarUrl = xmlDocument.SelectNodes("profile/avatarMedium")!.Item(0)?.InnerText;
+                byte[]? avatar = null;
+                if (avatarUrl is not null)
+                {
+                    avatar = await webClient.GetByteArrayAsync(avatarUrl);
+                }
+                
+                steamUserMappings.Add(new SteamUser
+                {
+                    SteamId = id,
+                    UserName = string.IsNullOrWhiteSpace(username) ? "Unknown" : username,
+                    Avatar = avatar
+                });
+            }
+            catch (Exception)
+            {
+                steamUserMappings.Add(new SteamUser
+                {
+                    SteamId = id,
+                    UserName = "Unknown",
+                    Avatar = null
+                });
+            }
+        }
+
+        return steamUserMappings;
+    }
+}
