@@ -246,7 +246,7 @@ public static class SaveService
     {
         if (_backupCancellationTokenSource is not null)
         {
-            await _backupCancellationTokenSource.CancelAsync();
+            _backupCancellationTokenSource.Cancel();
         }
          
         _backupCancellationTokenSource = new CancellationTokenSource();
