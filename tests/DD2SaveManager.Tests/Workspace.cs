@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
@@ -11,7 +13,8 @@ using Xunit;
 namespace DD2SaveManager.Tests;
 
 /// <summary>
-/// A temporary working directory with a save folder, made the current directory until disposed.
+/// A temporary working directory with a save folder and a backup folder, made the current
+/// directory until disposed.
 /// </summary>
 public sealed class Workspace : IDisposable
 {
@@ -21,23 +24,38 @@ public sealed class Workspace : IDisposable
 
     public string Saves => Path.Combine(Root, "saves");
 
+    public string Backups => Path.Combine(Root, "backups");
+
     public Workspace()
     {
         Directory.CreateDirectory(Saves);
+        Directory.CreateDirectory(Backups);
         Directory.SetCurrentDirectory(Root);
     }
 
     /// <summary>
-    /// Writes DD2SaveManager.json for one non-Steam account whose saves are in <see cref="Saves"/>,
-    /// with the given extra account settings, and has ServiceLocator.Initialize read it.
+    /// Writes DD2SaveManager.json for one non-Steam account whose saves are in <see cref="Saves"/>
+    /// and whose backups go to <see cref="Backups"/>, with the given extra account settings, and
+    /// has ServiceLocator.Initialize read it.
     /// </summary>
     public async Task Initialize(string accountSettings = "")
     {
         File.WriteAllText("DD2SaveManager.json",
-            $$"""{ "CustomSteamPath": {{JsonSerializer.Serialize(Saves)}}, "SteamUsers": [ { "SteamId": 1337, "UserName": "Yarr!" {{accountSettings}} } ], "LastSteamUserId": 1337 }""");
+            $$"""
+            { "CustomSteamPath": {{JsonSerializer.Serialize(Saves)}},
+              "SteamUsers": [ { "SteamId": 1337, "UserName": "Yarr!", "CustomPath": {{JsonSerializer.Serialize(Backups)}} {{accountSettings}} } ],
+              "LastSteamUserId": 1337 }
+            """);
 
         Assert.True(await ServiceLocator.Initialize());
     }
+
+    public void WriteSave(string fileName, string content) => File.WriteAllText(Path.Combine(Saves, fileName), content);
+
+    /// <summary>
+    /// The SHA-1 of the text as upper-case hex, as the backups record it.
+    /// </summary>
+    public static string Hash(string content) => Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(content)));
 
     public void Dispose()
     {
