@@ -235,6 +235,8 @@ namespace DD2SaveManager.Views
             this.OnPropertyChanged(nameof(SavePath));
             this.OnPropertyChanged(nameof(BackupPath));
             this.OnPropertyChanged(nameof(SaveName));
+            this.OnPropertyChanged(nameof(MaxSavesPerCharacter));
+            this.OnPropertyChanged(nameof(MinTimeBetweenBackups));
             this.OnPropertyChanged(nameof(SelectedUser));
             this.OnPropertyChanged(nameof(Saves));
             this.OnPropertyChanged(nameof(SelectedSave));
