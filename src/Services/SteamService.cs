@@ -78,7 +78,9 @@ public static class SteamService
                 // Adds the fixed offset that turns a userdata account id into the 64-bit profile
                 // id used by the community URL.
                 var converted = 76561197960265728 + id;
-                var result = await webClient.GetStringAsync($"https://steamcommunity.com/profiles/{converted}?xml=1");
+                // STEAM_COMMUNITY_URL, when set, points the look-up at another address, such as a
+                // local stand-in of the site.
+                var result = await webClient.GetStringAsync($"{Environment.GetEnvironmentVariable("STEAM_COMMUNITY_URL") ?? "https://steamcommunity.com"}/profiles/{converted}?xml=1");
                 xmlDocument.LoadXml(result);
                 var username = xmlDocument.SelectNodes("profile/steamID")!.Item(0)?.InnerText;
                 var avatarUrl = xmlDocument.SelectNodes("profile/avatarMedium")!.Item(0)?.InnerText;
