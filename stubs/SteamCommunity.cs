@@ -73,7 +73,6 @@ public sealed class SteamCommunity : IDisposable
             if (segments[0] == "profiles" && context.Request.QueryString["xml"] == "1")
             {
                 var xml = new XElement("profile",
-                    new XElement("steamID64", id),
                     new XElement("steamID", profile.Name),
                     new XElement("avatarMedium", $"{BaseAddress}/avatars/{id}"));
                 body = Encoding.UTF8.GetBytes(xml.ToString());
