@@ -14,7 +14,8 @@ namespace DD2SaveManager;
 
 public static class Program
 {
-    public static async Task Main(string[] args)
+    [STAThread]
+    public static void Main(string[] args)
     {
         // Invariant culture keeps parsing and formatting of numbers and dates the same on every
         // machine; the WPF language override below reads this culture.
@@ -25,7 +26,8 @@ public static class Program
             ServiceLocator.OfflineMode = true;
 
         // A null configuration ends startup before any window exists, so the app just exits.
-        if (!await ServiceLocator.Initialize())
+        // Waiting here keeps startup on this STA thread, which the folder pickers and WPF need.
+        if (!ServiceLocator.Initialize().GetAwaiter().GetResult())
             return;
 
         // WPF bindings default to en-US formatting; this makes them use the current (invariant)

@@ -249,12 +249,12 @@ public static class SaveService
             _backupCancellationTokenSource.Cancel();
         }
          
-        _backupCancellationTokenSource = new CancellationTokenSource();
+        var tokenSource = _backupCancellationTokenSource = new CancellationTokenSource();
         
         context.UpdateStatus("Changes detected, creating backup in 5 seconds...");
         // A cancelled delay throws here, so a superseded call ends without backing up or resetting
         // the token source.
-        await Task.Delay(5000, _backupCancellationTokenSource.Token);
+        await Task.Delay(5000, tokenSource.Token);
         // Skips the backup when the current saves already match an existing backup.
         if (context.GetActiveBackup() is null)
         {
@@ -265,7 +265,9 @@ public static class SaveService
             context.UpdateStatus("Skipped new backup");
         }
         
-        _backupCancellationTokenSource.Dispose();
-        _backupCancellationTokenSource = null;
+        // Resets the field only while it still holds this call's token source, so a newer call
+        // that started during the backup keeps its own.
+        Interlocked.CompareExchange(ref _backupCancellationTokenSource, null, tokenSource);
+        tokenSource.Dispose();
     }
 }

@@ -87,7 +87,14 @@ public static class SteamService
                 byte[]? avatar = null;
                 if (avatarUrl is not null)
                 {
-                    avatar = await webClient.GetByteArrayAsync(avatarUrl);
+                    // A failed avatar download keeps the name that was already read.
+                    try
+                    {
+                        avatar = await webClient.GetByteArrayAsync(avatarUrl);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
                 
                 steamUserMappings.Add(new SteamUser

@@ -220,9 +220,9 @@ namespace DD2SaveManager.Views
                     this._configuration.LastSteamUserId = window.SelectedUser.SteamId;
                 }
 
-                // Falls back to the first known user when the dialog is cancelled or its choice
+                // Falls back to the first known user, if any, when the dialog is cancelled or its choice
                 // does not resolve. This way a user is selected before the saves are scanned.
-                if (this._configuration.LastSteamUser == null)
+                if (this._configuration.LastSteamUser == null && this._configuration.SteamUsers.Count > 0)
                 {
                     this._configuration.LastSteamUserId = this._configuration.SteamUsers[0].SteamId;
                 }
@@ -947,7 +947,8 @@ namespace DD2SaveManager.Views
 
             // Cancel or non-numeric input leaves the value unchanged. Any integer is accepted, and
             // CleanupBackups treats 0 or less as no limit.
-            if (!InputBox.Show("Change maximum saves", "Enter the maximum number of saves to keep (per character, excluding favorites):", ref value) ||
+            if (this.SelectedUser == null ||
+                !InputBox.Show("Change maximum saves", "Enter the maximum number of saves to keep (per character, excluding favorites):", ref value) ||
                 !int.TryParse(value, out var number))
             {
                 return;
@@ -992,7 +993,8 @@ namespace DD2SaveManager.Views
 
             // Cancel or non-numeric input leaves the value unchanged. CleanupBackups treats 0 or
             // less as no minimum interval.
-            if (!InputBox.Show("Change minimum time", "Enter the minimum time between saves to keep (in minutes, per character, excluding favorites):", ref value) ||
+            if (this.SelectedUser == null ||
+                !InputBox.Show("Change minimum time", "Enter the minimum time between saves to keep (in minutes, per character, excluding favorites):", ref value) ||
                 !int.TryParse(value, out var number))
             {
                 return;
