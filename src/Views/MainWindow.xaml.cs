@@ -220,8 +220,8 @@ namespace DD2SaveManager.Views
                     this._configuration.LastSteamUserId = window.SelectedUser.SteamId;
                 }
 
-                // Falls back to the first known user, if any, when the dialog is cancelled or its choice
-                // does not resolve. This way a user is selected before the saves are scanned.
+                // Falls back to the first known user, if any, when the dialog is cancelled or its
+                // choice does not resolve. This way a user is selected before the saves are scanned.
                 if (this._configuration.LastSteamUser == null && this._configuration.SteamUsers.Count > 0)
                 {
                     this._configuration.LastSteamUserId = this._configuration.SteamUsers[0].SteamId;
