@@ -12,12 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using CommonDataGridControl = System.Windows.Controls.DataGrid;
-using CommonFolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
-using CommonMessageBox = System.Windows.MessageBox;
-using CommonMessageBoxButton = System.Windows.MessageBoxButton;
-using CommonMessageBoxImage = System.Windows.MessageBoxImage;
-using CommonMessageBoxResult = System.Windows.MessageBoxResult;
+using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 
 namespace DD2SaveManager.Views
 {
@@ -196,7 +191,7 @@ namespace DD2SaveManager.Views
             Version version = Assembly.GetExecutingAssembly().GetName().Version!;
             this.Title = $"DD2 Save Manager v{version.Major}.{version.Minor}.{version.Build}";
 
-            // Select user, refresh baks and update UI
+            // Select user, refresh backups and update UI
             this.SelectUser(false);
 
             // Save configuration on close
@@ -482,12 +477,12 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            var result = CommonMessageBox.Show($"Are you sure you wish to replace the current active save with the save \"{this.SelectedSave.Name}\" " +
+            var result = MessageBox.Show($"Are you sure you wish to replace the current active save with the save \"{this.SelectedSave.Name}\" " +
                                          $"created at \"{this.SelectedSave.Timestamp}\"?",
-                "Replace active save?", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+                "Replace active save?", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             // The restore only proceeds on an explicit Yes.
-            if (result != CommonMessageBoxResult.Yes)
+            if (result != MessageBoxResult.Yes)
             {
                 return;
             }
@@ -652,11 +647,11 @@ namespace DD2SaveManager.Views
             // use it.
             if (this.DataGrid.SelectedItems.Count == 1)
             {
-                var result = CommonMessageBox.Show($"Are you sure you wish to delete the save \"{this.SelectedSave.Name}\" " +
+                var result = MessageBox.Show($"Are you sure you wish to delete the save \"{this.SelectedSave.Name}\" " +
                                              $"created at \"{this.SelectedSave.Timestamp}\"?",
-                    "Delete save?", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+                    "Delete save?", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-                if (result != CommonMessageBoxResult.Yes)
+                if (result != MessageBoxResult.Yes)
                 {
                     return;
                 }
@@ -671,10 +666,10 @@ namespace DD2SaveManager.Views
             }
             else
             {
-                var result = CommonMessageBox.Show("Are you sure you wish to delete the selected saves?", "Delete saves?",
-                    CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+                var result = MessageBox.Show("Are you sure you wish to delete the selected saves?", "Delete saves?",
+                    MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-                if (result != CommonMessageBoxResult.Yes)
+                if (result != MessageBoxResult.Yes)
                 {
                     return;
                 }
@@ -726,12 +721,12 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            var result = CommonMessageBox.Show($"Do you wish to change the character to '{name}'?",
-                $"Change character ", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+            var result = MessageBox.Show($"Do you wish to change the character to '{name}'?",
+                $"Change character ", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             // Any answer other than No, and with YesNo that means Yes, switches the configured
             // character.
-            if (result == CommonMessageBoxResult.No)
+            if (result == MessageBoxResult.No)
             {
                 return;
             }
@@ -787,7 +782,7 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            using CommonFolderBrowserDialog dialog = new CommonFolderBrowserDialog();
+            using FolderBrowserDialog dialog = new FolderBrowserDialog();
 
             dialog.SelectedPath = SavePath;
             dialog.Description = "Browse to the folder where the game stores your saves.";
@@ -818,10 +813,10 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            var result = CommonMessageBox.Show("Do you wish to reset the Steam path back to default value?",
-                "Reset Steam path", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+            var result = MessageBox.Show("Do you wish to reset the Steam path back to default value?",
+                "Reset Steam path", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-            if (result == CommonMessageBoxResult.No)
+            if (result == MessageBoxResult.No)
             {
                 return;
             }
@@ -845,7 +840,7 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            using CommonFolderBrowserDialog dialog = new CommonFolderBrowserDialog();
+            using FolderBrowserDialog dialog = new FolderBrowserDialog();
 
             dialog.SelectedPath = BackupPath;
             dialog.Description = "Browse to a folder of your choice to store backups.";
@@ -877,10 +872,10 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            var result = CommonMessageBox.Show("Do you wish to reset the custom path back to the default value?",
-                "Reset custom path", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+            var result = MessageBox.Show("Do you wish to reset the custom path back to the default value?",
+                "Reset custom path", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-            if (result == CommonMessageBoxResult.No)
+            if (result == MessageBoxResult.No)
             {
                 return;
             }
@@ -925,10 +920,10 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            var result = CommonMessageBox.Show("Do you wish to reset the character back to the default value?",
-                "Reset character", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+            var result = MessageBox.Show("Do you wish to reset the character back to the default value?",
+                "Reset character", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-            if (result == CommonMessageBoxResult.No)
+            if (result == MessageBoxResult.No)
             {
                 return;
             }
@@ -971,10 +966,10 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            var result = CommonMessageBox.Show("Do you wish to reset the maximum number of saves back to the default value?",
-                "Reset maximum saves", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+            var result = MessageBox.Show("Do you wish to reset the maximum number of saves back to the default value?",
+                "Reset maximum saves", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-            if (result == CommonMessageBoxResult.No)
+            if (result == MessageBoxResult.No)
             {
                 return;
             }
@@ -1017,10 +1012,10 @@ namespace DD2SaveManager.Views
                 return;
             }
 
-            var result = CommonMessageBox.Show("Do you wish to reset the minimum time between saves back to the default value?",
-                "Reset minimum time", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+            var result = MessageBox.Show("Do you wish to reset the minimum time between saves back to the default value?",
+                "Reset minimum time", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-            if (result == CommonMessageBoxResult.No)
+            if (result == MessageBoxResult.No)
             {
                 return;
             }
@@ -1176,10 +1171,10 @@ namespace DD2SaveManager.Views
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
         private void OnStartNewGame(object sender, RoutedEventArgs e)
         {
-            var result = CommonMessageBox.Show("Are you sure you wish the start a new game? This will remove your current save, regardless if it has a backup.",
-                "Start new game", CommonMessageBoxButton.YesNo, CommonMessageBoxImage.Question);
+            var result = MessageBox.Show("Are you sure you wish the start a new game? This will remove your current save, regardless if it has a backup.",
+                "Start new game", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-            if (result == CommonMessageBoxResult.No)
+            if (result == MessageBoxResult.No)
             {
                 return;
             }
