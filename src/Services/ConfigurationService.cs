@@ -18,8 +18,7 @@ public static class ConfigurationService
     {
         // Falls through in order: existing file, then a Steam setup, then a manually picked save
         // folder; null only if every step is cancelled.
-        var configuration = ReadExistingConfiguration() ?? await CreateNewSteamConfiguration() ?? CreateNewOtherConfiguration();
-        return configuration;
+        return ReadExistingConfiguration() ?? await CreateNewSteamConfiguration() ?? CreateNewOtherConfiguration();
     }
 
     public static void SaveConfiguration(Configuration configuration)
@@ -40,8 +39,7 @@ public static class ConfigurationService
         try
         {
             using var fileStream = File.OpenRead("DD2SaveManager.json");
-            var model = JsonSerializer.Deserialize<Configuration>(fileStream);
-            return model;
+            return JsonSerializer.Deserialize<Configuration>(fileStream);
         }
         catch (Exception) 
         {

@@ -20,8 +20,7 @@ public static class SteamService
         try
         {
             // Any registry failure yields null so the caller can ask for the folder instead.
-            var path = (string?)Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Valve\\Steam", "SteamPath", null);
-            return path;
+            return (string?)Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Valve\\Steam", "SteamPath", null);
         }
         catch
         {
@@ -40,8 +39,7 @@ public static class SteamService
         if (steamIdFolders.Length == 0)
             return [];
         
-        var steamIds = steamIdFolders.Select(x => long.TryParse(Path.GetFileName(x), out var id) ? id : -1).Where(x => x > -1).ToList();
-        return steamIds;
+        return steamIdFolders.Select(x => long.TryParse(Path.GetFileName(x), out var id) ? id : -1).Where(x => x > -1).ToList();
     }
 
     /// <summary>
@@ -50,12 +48,12 @@ public static class SteamService
     /// </summary>
     public static async Task<List<SteamUser>> GetSteamNames(List<long> ids)
     {
-        var steamUserMappings = new List<SteamUser>();
+        var steamUsers = new List<SteamUser>();
         if (ServiceLocator.OfflineMode)
         {
             foreach (var id in ids)
             {
-                steamUserMappings.Add(new SteamUser
+                steamUsers.Add(new SteamUser
                 {
                     SteamId = id,
                     UserName = "Offline Profile",
@@ -63,13 +61,13 @@ public static class SteamService
                 });
             }
 
-            return steamUserMappings;
+            return steamUsers;
         }
 
         // The 10 second timeout applies per request, so a slow profile cannot stall setup
         // indefinitely.
-        using var webClient = new HttpClient();
-        webClient.Timeout = TimeSpan.FromSeconds(10);
+        using var httpClient = new HttpClient();
+        httpClient.Timeout = TimeSpan.FromSeconds(10);
         var xmlDocument = new XmlDocument();
         foreach (var id in ids)
         {
@@ -77,10 +75,10 @@ public static class SteamService
             {
                 // Adds the fixed offset that turns a userdata account id into the 64-bit profile
                 // id used by the community URL.
-                var converted = 76561197960265728 + id;
+                var profileId = 76561197960265728 + id;
                 // STEAM_COMMUNITY_URL, when set, points the look-up at another address, such as a
                 // local stand-in of the site.
-                var result = await webClient.GetStringAsync($"{Environment.GetEnvironmentVariable("STEAM_COMMUNITY_URL") ?? "https://steamcommunity.com"}/profiles/{converted}?xml=1");
+                var result = await httpClient.GetStringAsync($"{Environment.GetEnvironmentVariable("STEAM_COMMUNITY_URL") ?? "https://steamcommunity.com"}/profiles/{profileId}?xml=1");
                 xmlDocument.LoadXml(result);
                 var username = xmlDocument.SelectNodes("profile/steamID")!.Item(0)?.InnerText;
                 var avatarUrl = xmlDocument.SelectNodes("profile/avatarMedium")!.Item(0)?.InnerText;
@@ -90,14 +88,14 @@ public static class SteamService
                     // A failed avatar download keeps the name that was already read.
                     try
                     {
-                        avatar = await webClient.GetByteArrayAsync(avatarUrl);
+                        avatar = await httpClient.GetByteArrayAsync(avatarUrl);
                     }
                     catch (Exception)
                     {
                     }
                 }
                 
-                steamUserMappings.Add(new SteamUser
+                steamUsers.Add(new SteamUser
                 {
                     SteamId = id,
                     UserName = string.IsNullOrWhiteSpace(username) ? "Unknown" : username,
@@ -106,7 +104,7 @@ public static class SteamService
             }
             catch (Exception)
             {
-                steamUserMappings.Add(new SteamUser
+                steamUsers.Add(new SteamUser
                 {
                     SteamId = id,
                     UserName = "Unknown",
@@ -115,6 +113,6 @@ public static class SteamService
             }
         }
 
-        return steamUserMappings;
+        return steamUsers;
     }
 }
